@@ -1,3 +1,4 @@
+using ObraVio;
 using PortSIP;
 using System;
 using System.ComponentModel;
