@@ -105,6 +105,12 @@ namespace MiriNex
 
         InitializeComponent();
 
+        //---------------------//
+        for (int index = 0; index < MAX_LINES; ++index)
+        {
+          _CallSessions[index] = new PortSIP.Session();
+          _CallSessions[index].reset();
+        }
 
         this.l_stato.Content = "";
         if (CommandLine.Parameters.Show)
@@ -196,6 +202,7 @@ namespace MiriNex
       {
         _ini_conf = new IniFile(CommandLine.Parameters.Configfilename);
         _speaker_selected = _ini_conf.IniReadValue("IrVoIP", "SpeakerSelected");
+        _mic_selected = _ini_conf.IniReadValue("IrVoIP", "MicrophonesSelected");
       }
     }
     private void loadDevices()
@@ -237,7 +244,7 @@ namespace MiriNex
             selected_speaker = i;
         }
       }
-      ComboBoxMicrophones.SelectedIndex = 0;
+      ComboBoxMicrophones.SelectedIndex = selected_speaker;
 
 
       int nSpeakerVolume = _sdkLib.getSpeakerVolume();
@@ -547,12 +554,6 @@ namespace MiriNex
 
       this.l_mute_on.Tag = "0";
 
-      //---------------------//
-      for (int index = 0; index < MAX_LINES; ++index)
-      {
-        _CallSessions[index] = new PortSIP.Session();
-        _CallSessions[index].reset();
-      }
       this._SIPInited = false;
       this._CurrentlyLine = LINE_BASE;
 
@@ -568,7 +569,7 @@ namespace MiriNex
 
     private void PART_CLOSE_Click(object sender, RoutedEventArgs e)
     {
-
+      this.Close();
     }
 
     private void PART_MINIMIZE_Click(object sender, RoutedEventArgs e)
