@@ -997,6 +997,11 @@ namespace MiriNex
       }
 
       _CallSessions[index].reset();
+
+      //-------- Close when no line has a call left --------//
+      _is_closing = true;
+      for (int index2 = LINE_BASE; index2 < MAX_LINES; ++index2)
+        if (_CallSessions[index2].getSessionState() || _CallSessions[index2].getRecvCallState()) _is_closing = false;
       return 0;
     }
 
