@@ -661,7 +661,7 @@ namespace MiriNex
 
     private void Window_Closing(object sender, CancelEventArgs e)
     {
-      TTolaCall = System.DateTime.Now - TStartCall;
+      TTolaCall = (DateTime.MinValue == TStartCall) ? TimeSpan.Zero : System.DateTime.Now - TStartCall;
       scrivi_statistiche("Durata Chiamata", ((System.TimeSpan)TTolaCall).TotalSeconds.ToString());
       if (false == _SIPInited) return;
       int lineBase = LINE_BASE;
