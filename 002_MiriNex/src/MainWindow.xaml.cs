@@ -734,7 +734,6 @@ namespace MiriNex
           {
             if (0 != _sdkLib.unHold(_CallSessions[index].getSessionId()))
             {
-              _CallSessions[index].setHoldState(false);
               UtilityVarie.log("Line " + index.ToString() + ": Un-Hold failure.", "log");
               return;
             }
