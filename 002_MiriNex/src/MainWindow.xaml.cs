@@ -67,9 +67,9 @@ namespace MiriNex
       int n = 0;
       ManagementScope mScope = new ManagementScope(@"\\" + "." + @"\root\CIMV2");
       ObjectQuery mQuery = new ObjectQuery("SELECT * FROM Win32_SoundDevice");
-      ManagementObjectSearcher mSearcher = new ManagementObjectSearcher(mScope, mQuery);
-
-      foreach (ManagementObject mo in mSearcher.Get())
+      using (ManagementObjectSearcher mSearcher = new ManagementObjectSearcher(mScope, mQuery))
+      using (ManagementObjectCollection mObjects = mSearcher.Get())
+      foreach (ManagementObject mo in mObjects)
       {
         n++;
       }
