@@ -44,7 +44,7 @@ namespace MiriNex
     public bool _abort { get; set; }
  
     private System.Timers.Timer _timer_close;
-    private TimeSpan TTolaCall;
+    private TimeSpan TTotalCall;
     private DateTime TStartCall;
 
 
@@ -212,7 +212,7 @@ namespace MiriNex
 
       UtilityVarie.log("Load devices", "log");
       n = _sdkLib.getNumOfPlayoutDevices();
-      int selected_speaker = 0;
+      int selected_device = 0;
       for (i = 0; i < n; i++)
       {
         StringBuilder deviceName = new StringBuilder();
@@ -223,13 +223,13 @@ namespace MiriNex
         {
           ComboBoxSpeakers.Items.Add(deviceName.ToString());
           if (_speaker_selected == deviceName.ToString())
-            selected_speaker = i;
+            selected_device = i;
         }
       }
-      ComboBoxSpeakers.SelectedIndex = selected_speaker;
+      ComboBoxSpeakers.SelectedIndex = selected_device;
 
 
-      selected_speaker = 0;
+      selected_device = 0;
       n = _sdkLib.getNumOfRecordingDevices();
       for (i = 0; i < n; i++)
       {
@@ -241,10 +241,10 @@ namespace MiriNex
         {
           ComboBoxMicrophones.Items.Add(deviceName.ToString());
           if (_mic_selected == deviceName.ToString())
-            selected_speaker = i;
+            selected_device = i;
         }
       }
-      ComboBoxMicrophones.SelectedIndex = selected_speaker;
+      ComboBoxMicrophones.SelectedIndex = selected_device;
 
 
       int nSpeakerVolume = _sdkLib.getSpeakerVolume();
@@ -341,7 +341,7 @@ namespace MiriNex
           String local_IP = getLocalIP();
 
           //-------- Configure the SDK user information --------//
-          string diplayname = CommandLine.Parameters.UserName;
+          string displayName = CommandLine.Parameters.UserName;
           string userName = string.Empty;
           string password = string.Empty;
           string authenticationName = string.Empty;
@@ -352,7 +352,7 @@ namespace MiriNex
           int outboundServerPort = 0;
           int STUNport = 0;
 
-          res = _sdkLib.setUser(diplayname, proxyServer, outboundServer, userName,
+          res = _sdkLib.setUser(displayName, proxyServer, outboundServer, userName,
                                                      local_IP, proxyServerPort,
                                                      password, authenticationName, outboundServerPort, sipAgent, 0,
                                                      localSIPAddress, STUNport);
@@ -661,8 +661,8 @@ namespace MiriNex
 
     private void Window_Closing(object sender, CancelEventArgs e)
     {
-      TTolaCall = (DateTime.MinValue == TStartCall) ? TimeSpan.Zero : System.DateTime.Now - TStartCall;
-      scrivi_statistiche("Durata Chiamata", ((System.TimeSpan)TTolaCall).TotalSeconds.ToString());
+      TTotalCall = (DateTime.MinValue == TStartCall) ? TimeSpan.Zero : System.DateTime.Now - TStartCall;
+      scrivi_statistiche("Durata Chiamata", ((System.TimeSpan)TTotalCall).TotalSeconds.ToString());
       if (false == _SIPInited) return;
       int lineBase = LINE_BASE;
       for (int index = lineBase; index < MAX_LINES; ++index)
@@ -817,7 +817,7 @@ namespace MiriNex
 
 
 
-    //---// onInvjteIncoming event //---//
+    //---// onInviteIncoming event //---//
     public int onInviteIncoming(int callbackIndex, int callbackObject, int sessionId,
                                 string callerDisplayName, string caller, string calleeDisplayName, string callee,
                                 string audioCodecNames, string videoCodecNames, bool existsAudio, bool existsVideo)
@@ -903,7 +903,7 @@ namespace MiriNex
       _CallSessions[index].setSessionState(true);
       UtilityVarie.log("Line " + index.ToString() + ": Call session progress.", "log");
 
-      _CallSessions[index].setEarlyMeida(existsEarlyMedia);
+      _CallSessions[index].setEarlyMedia(existsEarlyMedia);
 
       return 0;
     }
@@ -923,7 +923,7 @@ namespace MiriNex
       int index = findSession(sessionId);
       if (-1 == index) return 0;
 
-      _CallSessions[index].hasEarlyMeida();
+      _CallSessions[index].hasEarlyMedia();
       UtilityVarie.log("Line " + index.ToString() + ": Ringing...", "log");
       return 0;
     }

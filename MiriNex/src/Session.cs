@@ -45,7 +45,7 @@ namespace PortSIP
       _originCallSessionId = originSessionId;
     }
 
-    public bool hasEarlyMeida() { return _earlyMedia; }
-    public void setEarlyMeida(bool earlyMedia) { _earlyMedia = earlyMedia; }
+    public bool hasEarlyMedia() { return _earlyMedia; }
+    public void setEarlyMedia(bool earlyMedia) { _earlyMedia = earlyMedia; }
   }
 }
