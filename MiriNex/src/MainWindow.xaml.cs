@@ -509,15 +509,15 @@ namespace MiriNex
               break;
 
             case "RECEIVE": // rispondi
-              int conferenceId = _sdkLib.createConference(IntPtr.Zero, 0, 0, false);
-              if (0 == conferenceId)
+              int res = _sdkLib.createConference(IntPtr.Zero, 0, 0, false);
+              if (0 == res)
               {
                 UtilityVarie.log("Waiting for a call..", "log");
                 UpdateLabelStatus("In attesa di una chiamata..");
               }
               else
               {
-                UtilityVarie.log("Conference error: " + conferenceId, "log");
+                UtilityVarie.log("Conference error: " + res, "log");
                 UpdateLabelStatus("Impossibile creare la conferenza..");
                 _is_closing = true;
               }
@@ -631,8 +631,7 @@ namespace MiriNex
       if ("RECEIVE" == CommandLine.Parameters.Command)
       {
         //--------- Hold all lines  --------//
-        int lineBase = LINE_BASE;
-        for (int index = lineBase; index < MAX_LINES; ++index)
+        for (int index = LINE_BASE; index < MAX_LINES; ++index)
         {
           if ((true == _CallSessions[index].getSessionState()) &&
               (false == _CallSessions[index].getHoldState()))
@@ -645,11 +644,10 @@ namespace MiriNex
         _sdkLib.destroyConference();
 
         //--------- Hang up all lines  --------//
-        for (int index = lineBase; index < MAX_LINES; ++index)
+        for (int index = LINE_BASE; index < MAX_LINES; ++index)
         {
           if (true == _CallSessions[index].getSessionState())
           {
-            int sessionId = _CallSessions[index].getSessionId();
             _sdkLib.hangUp(_CallSessions[index].getSessionId());
             _CallSessions[index].reset();
           }
@@ -662,10 +660,9 @@ namespace MiriNex
     private void Window_Closing(object sender, CancelEventArgs e)
     {
       TTotalCall = (DateTime.MinValue == TStartCall) ? TimeSpan.Zero : System.DateTime.Now - TStartCall;
-      scrivi_statistiche("Durata Chiamata", ((System.TimeSpan)TTotalCall).TotalSeconds.ToString());
+      scrivi_statistiche("Durata Chiamata", TTotalCall.TotalSeconds.ToString());
       if (false == _SIPInited) return;
-      int lineBase = LINE_BASE;
-      for (int index = lineBase; index < MAX_LINES; ++index)
+      for (int index = LINE_BASE; index < MAX_LINES; ++index)
       {
         if (true == _CallSessions[index].getRecvCallState())
         {
@@ -725,8 +722,7 @@ namespace MiriNex
       if (false == _SIPInited) return;
       if (true == _is_holded) return;
 
-      int lineBase = LINE_BASE;
-      for (int index = lineBase; index < MAX_LINES; ++index)
+      for (int index = LINE_BASE; index < MAX_LINES; ++index)
       {
         if (true == _CallSessions[index].getSessionState())
         {
@@ -779,8 +775,7 @@ namespace MiriNex
     private int findSession(int sessionId)
     {
       int index = -1;
-      int lineBase = LINE_BASE;
-      for (int i = lineBase; i < MAX_LINES; i++)
+      for (int i = LINE_BASE; i < MAX_LINES; i++)
       {
         if (_CallSessions[i].getSessionId() == sessionId)
         {
@@ -941,7 +936,6 @@ namespace MiriNex
 
       _CallSessions[index].setSessionState(true);
       string note = "Line " + index.ToString() + ": Call established";
-      this.TStartCall = System.DateTime.Now;
 
       UtilityVarie.log(note, "log");
       UpdateLabelStatus("In Linea");
