@@ -57,8 +57,7 @@ namespace ObraVio
                 Value = controlSpecialCharToWrite(Value);
                 // Line breaks become spaces because a profile-string value must stay on one line.
                 Value = Regex.Replace(Value,@"\r\n?|\n", " ");
-                // Runs after the encoding step, so any "=" left here comes from the &#61; pattern
-                // itself being absent; only raw ones remain.
+                // Runs after the encoding step, which has already turned every "=" into &#61;.
                 Value = Regex.Replace(Value, @"=", " ");
                 WritePrivateProfileString(Section, Key, Value, this.path);
             }
@@ -69,7 +68,7 @@ namespace ObraVio
             // Values longer than 254 characters come back truncated; the buffer holds 255
             // including the terminator.
             System.Text.StringBuilder temp = new System.Text.StringBuilder(255);
-            int i = GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
+            GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
             string valToReturn = temp.ToString();
             // Empty means missing or blank; the default is "" so both read the same.
             if (valToReturn != "")

@@ -38,9 +38,7 @@ namespace ObraVio
         /// </summary>
         public void WriteLog(string msg)
         {
-            int num = 0;
-            int.TryParse(_logfile.IniReadValue("Log", "Righe"), out num);
-            _NumLogLine = num;
+            int.TryParse(_logfile.IniReadValue("Log", "Righe"), out _NumLogLine);
             _NumLogLine++;
             _logfile.IniWriteValue("Log", "Righe", _NumLogLine.ToString());
             // Key combines line number and time, e.g. line 3 at 14:05:09 becomes "3_14_05_09".
@@ -65,7 +63,7 @@ namespace ObraVio
             {
                 _logfile.IniWriteValue("Errors", _NumError.ToString(), idErr + "|" + msgErr + "|" + moreinfo);
             }
-                this.SetLastWrite();
+            this.SetLastWrite();
         }
 
         public void WriteInfo(string section, string Key, string msg)

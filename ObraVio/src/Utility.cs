@@ -39,8 +39,7 @@ namespace ObraVio
         internal static string getProgramVersion()
         {
             FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
-            string version = fvi.FileVersion;
-            return version;
+            return fvi.FileVersion;
         }
 
         /// <summary>
@@ -60,7 +59,7 @@ namespace ObraVio
         /// </summary>
         internal static IPAddress getLocalIP()
         {
-            IPHostEntry HostEntry = Dns.GetHostEntry((Dns.GetHostName()));
+            IPHostEntry HostEntry = Dns.GetHostEntry(Dns.GetHostName());
             IPAddress localIP = null;
             foreach (IPAddress ip in HostEntry.AddressList)
             {
